@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using POSTransfer.DBUtility;
 
 #endregion
 

@@ -1,0 +1,24 @@
+namespace POSTransfer.MODEL
+{
+    /// <summary>
+    /// POS小票打印机
+    /// </summary>
+    public class t_sys_pos_printer
+    {
+        public string dev_name { get; set; }
+        public short dev_std { get; set; }
+        public string port_type { get; set; }
+        public int baudrate { get; set; }
+        public char parity { get; set; }
+        public short databit { get; set; }
+        public short stopbit { get; set; }
+        public short flag_dtr { get; set; }
+        public short flag_rts { get; set; }
+        public char printer_hz { get; set; }
+        public int? printer_type { get; set; }
+        public int? printer_delay { get; set; }
+        public string printer_init { get; set; }
+        public string printer_big { get; set; }
+        public string printer_cut { get; set; }
+    }
+}
