@@ -13,8 +13,8 @@ namespace POSTransfer.DAL
     /// <summary>
     /// Copies each master-data table from the head-office SQL Server connection (dbHelper) into the
     /// till's SQLite database (dbPosItem). Every table is fully replaced: local rows are deleted,
-    /// then the downloaded rows are inserted through ExecuteSqlTran. The int results are built from
-    /// values that start at 0 and are never raised, so callers get 0.
+    /// then the downloaded rows are inserted through ExecuteSqlTran. The int results are the number
+    /// of rows written into item.db, 0 when the local rows are kept.
     /// </summary>
     class DownLoadDAL : DalBase
     {
@@ -115,7 +115,7 @@ namespace POSTransfer.DAL
                     }
                     // ExecuteSqlTran receives every insert at once, so all cashier rows are
                     // written in one batch.
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -196,7 +196,7 @@ namespace POSTransfer.DAL
                         ListParam.Add(sqlparam);
 
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -300,7 +300,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -386,7 +386,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -723,7 +723,7 @@ namespace POSTransfer.DAL
                     param.param = paramVal;
                     ListParam.Add(param);
                 }
-                dbPosItem.ExecuteSqlTran(ListParam);
+                intResult = dbPosItem.ExecuteSqlTran(ListParam);
             }
             catch (Exception ex)
             {
@@ -972,7 +972,7 @@ namespace POSTransfer.DAL
                     ListParam.Add(param);
                 }
 
-                dbPosItem.ExecuteSqlTran(ListParam);
+                intResult = dbPosItem.ExecuteSqlTran(ListParam);
             }
             catch (Exception ex)
             {
@@ -1105,7 +1105,7 @@ namespace POSTransfer.DAL
                     ListParam.Add(param);
                 }
 
-                dbPosItem.ExecuteSqlTran(ListParam);
+                intResult = dbPosItem.ExecuteSqlTran(ListParam);
             }
             catch (Exception ex)
             {
@@ -1184,7 +1184,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1245,10 +1245,10 @@ namespace POSTransfer.DAL
                     foreach (t_rm_vip_type_dis tr in listInfo)
                     {
                         SqlLiteTranParam sqlparam = new SqlLiteTranParam();
-                        // The id columns are given DbType.String explicitly, so codes made of
-                        // digits keep leading zeros and are stored as text.
-                        SQLiteParameter[] param = { new SQLiteParameter("@type_id", System.Data.DbType.String, tr.type_id),
-                                                new SQLiteParameter("@item_clsno",System.Data.DbType.String, tr.item_clsno),
+                        // The id columns are given DbType.String explicitly, with the id as the value,
+                        // so codes made of digits keep leading zeros and are stored as text.
+                        SQLiteParameter[] param = { new SQLiteParameter("@type_id", System.Data.DbType.String) { Value = tr.type_id },
+                                                new SQLiteParameter("@item_clsno",System.Data.DbType.String) { Value = tr.item_clsno },
                                                 new SQLiteParameter("@discount", tr.discount),
                                                 new SQLiteParameter("@discount2", tr.discount2)
                                             };
@@ -1256,7 +1256,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1418,7 +1418,7 @@ namespace POSTransfer.DAL
                     param.param = paramVal;
                     ListParam.Add(param);
                 }
-                dbPosItem.ExecuteSqlTran(ListParam);
+                intResult = dbPosItem.ExecuteSqlTran(ListParam);
             }
             catch (Exception ex)
             {
@@ -1492,7 +1492,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1563,7 +1563,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1631,7 +1631,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1701,7 +1701,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1765,7 +1765,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1853,7 +1853,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -1931,7 +1931,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -2035,7 +2035,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
@@ -2173,7 +2173,7 @@ namespace POSTransfer.DAL
                         sqlparam.param = param;
                         ListParam.Add(sqlparam);
                     }
-                    dbPosItem.ExecuteSqlTran(ListParam);
+                    intResult = dbPosItem.ExecuteSqlTran(ListParam);
                 }
                 catch (Exception ex)
                 {
