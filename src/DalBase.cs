@@ -86,6 +86,15 @@ namespace POSTransfer.DAL
                     createTable = true;
                 }
 
+                // Both connections are closed before their strings are assigned, since a string
+                // cannot be set on an open connection (as after an earlier call); sale.db is
+                // reopened later before the column upgrades.
+                _dbPosItem.CloseLite();
+                if (_dbPosSale.State != ConnectionState.Closed)
+                {
+                    _dbPosSale.Close();
+                }
+
                 _dbPosItem.ConnectionString = "Data Source=" + _dbPosItemFileName + ";Emulator=True;Encoding=UTF8;";
 
                 // creatNew is always false here, so sale.db is not requested as a new database
@@ -93,13 +102,6 @@ namespace POSTransfer.DAL
                 _dbPosSale.ConnectionString =
                    "Data Source=" + _dbPosSaleFileName + ";NewDatabase=" + creatNew.ToString() + ";Emulator=True;Encoding=UTF8;";
 
-                // The sale connection is closed before the string change takes effect; the string
-                // is assigned while the connection may still be open, and it is reopened later
-                // before the column upgrades.
-                if (_dbPosSale.State != ConnectionState.Closed)
-                {
-                    _dbPosSale.Close();
-                }
                 if (!RetailGlobal.Bll.CheckSqliteState(Application.StartupPath + "\\tempDB\\item.db"))
                 {
                     File.Delete(_dbPosItemFileName);
@@ -724,8 +726,8 @@ namespace POSTransfer.DAL
             {
                 if (!_isConnected)
                 {
-                    bool b = _dbHelper.dbConnect();
-                    return b;
+                    _isConnected = _dbHelper.dbConnect();
+                    return _isConnected;
                 }
             }
             catch (Exception)
@@ -734,7 +736,7 @@ namespace POSTransfer.DAL
                 return f;
             }
 
-            return false;
+            return true;
         }
 
         public bool CheckSqliteState(string datasource)
@@ -770,6 +772,7 @@ namespace POSTransfer.DAL
                     }
                 }
                 catch { }
+                return false;
             }
             finally
             {
@@ -789,8 +792,8 @@ namespace POSTransfer.DAL
 
             }
 
-            // Reached when open failed (false) or when open succeeded and the check said "ok"
-            // (true).
+            // Reached when the check said "ok" (true); an open or check that throws returns false
+            // above.
             return isopen;
         }
     }

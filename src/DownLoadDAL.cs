@@ -991,6 +991,7 @@ namespace POSTransfer.DAL
         public int DownLoadBranchPrice(string strBranchNo)
         {
             string strItemNo = string.Empty;
+            string strPageBranchNo = string.Empty;
             int intResult = 0;
             int CurPage = 0;
 
@@ -1011,19 +1012,19 @@ namespace POSTransfer.DAL
                     string strQuery;
                     if (CurPage > 1)
                     {
-                        // The key is item_no alone, while a row is identified by branch_no and
-                        // item_no. If one item has prices for several branches and a page ends
-                        // partway through that item, the remaining branch rows for it are skipped
-                        // on the next page.
-                        strQuery = sqlstr + " and (item_no > @item_no)  order by item_no asc";
+                        // The key is item_no with branch_no, since a row is identified by both, so
+                        // a page that ends partway through an item's branch rows goes on with the
+                        // rest of them.
+                        strQuery = sqlstr + " and (item_no > @item_no or (item_no = @item_no and branch_no > @branch_no))  order by item_no asc, branch_no asc";
                     }
                     else
                     {
-                        strQuery = sqlstr + " order by item_no asc";
+                        strQuery = sqlstr + " order by item_no asc, branch_no asc";
                     }
 
                     SqlCommand SqlCmd = new SqlCommand(strQuery, dbHelper.SqlConn);
                     SqlCmd.Parameters.Add(new SqlParameter("@item_no", strItemNo));
+                    SqlCmd.Parameters.Add(new SqlParameter("@branch_no", strPageBranchNo));
                     strItemNo = string.Empty;
                     SqlDataAdapter sda = new SqlDataAdapter(SqlCmd);
                     DataTable dt = new DataTable();
@@ -1049,6 +1050,7 @@ namespace POSTransfer.DAL
                             intResult += DownLoadBranchPriceByThousand(listBranchPrice, CurPage);
                             listBranchPrice.Clear();
                             strItemNo = tp.item_no;
+                            strPageBranchNo = tp.branch_no;
                         }
                     }
 
@@ -1982,15 +1984,15 @@ namespace POSTransfer.DAL
                         dev_name = rd["dev_name"].ToString().Trim(),
                         dev_std = Convert.ToInt16(rd["dev_std"]),
                         port_type = rd["port_type"].ToString().Trim(),
-                        baudrate = Convert.ToInt32(rd["baudrate"]),
-                        parity = Convert.ToChar(rd["parity"]),
-                        databit = Convert.ToInt16(rd["databit"]),
-                        stopbit = Convert.ToInt16(rd["stopbit"]),
-                        flag_dtr = Convert.ToInt16(rd["flag_dtr"]),
-                        flag_rts = Convert.ToInt16(rd["flag_rts"]),
-                        printer_hz = Convert.ToChar(rd["printer_hz"]),
-                        printer_type = Convert.ToInt32(rd["printer_type"]),
-                        printer_delay = Convert.ToInt32(rd["printer_delay"]),
+                        baudrate = (int)SIString.TryDec(rd["baudrate"]),
+                        parity = rd["parity"] != DBNull.Value ? Convert.ToChar(rd["parity"]) : (char?)null,
+                        databit = (short)SIString.TryDec(rd["databit"]),
+                        stopbit = (short)SIString.TryDec(rd["stopbit"]),
+                        flag_dtr = (short)SIString.TryDec(rd["flag_dtr"]),
+                        flag_rts = (short)SIString.TryDec(rd["flag_rts"]),
+                        printer_hz = rd["printer_hz"] != DBNull.Value ? Convert.ToChar(rd["printer_hz"]) : (char?)null,
+                        printer_type = (int)SIString.TryDec(rd["printer_type"]),
+                        printer_delay = (int)SIString.TryDec(rd["printer_delay"]),
                         printer_init = rd["printer_init"].ToString().Trim(),
                         printer_big = rd["printer_big"].ToString().Trim(),
                         printer_cut = rd["printer_cut"].ToString().Trim(),
@@ -2088,15 +2090,15 @@ namespace POSTransfer.DAL
                         dev_name = rd["dev_name"].ToString().Trim(),
                         dev_std = Convert.ToInt16(rd["dev_std"]),
                         port_type = rd["port_type"].ToString().Trim(),
-                        baudrate = Convert.ToInt32(rd["baudrate"]),
-                        parity = Convert.ToChar(rd["parity"]),
-                        databit = Convert.ToInt16(rd["databit"]),
-                        stopbit = Convert.ToInt16(rd["stopbit"]),
-                        flag_dtr = Convert.ToInt16(rd["flag_dtr"]),
-                        flag_rts = Convert.ToInt16(rd["flag_rts"]),
-                        disp_lines = Convert.ToInt16(rd["disp_lines"]),
+                        baudrate = (int)SIString.TryDec(rd["baudrate"]),
+                        parity = rd["parity"] != DBNull.Value ? Convert.ToChar(rd["parity"]) : (char?)null,
+                        databit = (short)SIString.TryDec(rd["databit"]),
+                        stopbit = (short)SIString.TryDec(rd["stopbit"]),
+                        flag_dtr = (short)SIString.TryDec(rd["flag_dtr"]),
+                        flag_rts = (short)SIString.TryDec(rd["flag_rts"]),
+                        disp_lines = (short)SIString.TryDec(rd["disp_lines"]),
                         disp_lang = rd["disp_lang"].ToString().Trim(),
-                        disp_length = Convert.ToInt16(rd["disp_length"]),
+                        disp_length = (short)SIString.TryDec(rd["disp_length"]),
                         init_cmd = rd["init_cmd"].ToString().Trim(),
                         disp_cmd_10 = rd["disp_cmd_10"].ToString().Trim(),
                         disp_cmd_11 = rd["disp_cmd_11"].ToString().Trim(),
@@ -2104,13 +2106,13 @@ namespace POSTransfer.DAL
                         disp_cmd_20 = rd["disp_cmd_20"].ToString().Trim(),
                         disp_cmd_21 = rd["disp_cmd_21"].ToString().Trim(),
                         disp_cmd_22 = rd["disp_cmd_22"].ToString().Trim(),
-                        disp_light = Convert.ToInt16(rd["disp_light"]),
+                        disp_light = (short)SIString.TryDec(rd["disp_light"]),
                         disp_black = rd["disp_black"].ToString().Trim(),
                         disp_price = rd["disp_price"].ToString().Trim(),
                         disp_total = rd["disp_total"].ToString().Trim(),
                         disp_paid = rd["disp_paid"].ToString().Trim(),
                         disp_chge = rd["disp_chge"].ToString().Trim(),
-                        func_sound = Convert.ToInt16(rd["func_sound"]),
+                        func_sound = (short)SIString.TryDec(rd["func_sound"]),
                         sound_cmd1 = rd["sound_cmd1"].ToString().Trim(),
                         sound_cmd2 = rd["sound_cmd2"].ToString().Trim(),
                         sound_cmd3 = rd["sound_cmd3"].ToString().Trim(),
@@ -2325,18 +2327,22 @@ namespace POSTransfer.DAL
             // upper-casing and trimming, makes Add throw.
             Dictionary<string, string> sysParameters = new Dictionary<string, string>();
             string sql = "select sys_var_id,sys_var_value from t_sys_system";
-            // Online, the server is read; offline, the local copy is read. The local copy lacks
-            // the file-column substitution for the two key ids, because the download stored the
-            // substituted value in sys_var_value.
+            // Online, the server is read, and the two key ids take the file column as in the
+            // download; offline, the local copy is read, where the download stored that value in
+            // sys_var_value.
             if (IsConnected)
             {
                 // This reader is not closed if Read or Add throws.
-                SqlDataReader sqlDataReader = dbHelper.ExecuteReader(sql);
+                SqlDataReader sqlDataReader = dbHelper.ExecuteReader("select sys_var_id,sys_var_value,vch_file from t_sys_system");
 
                 while (sqlDataReader.Read())
                 {
                     string sysVarId = sqlDataReader["sys_var_id"].ToString().ToUpper().Trim();
                     string sysVarValue = sqlDataReader["sys_var_value"].ToString().Trim();
+                    if (sysVarId == "ALIPAY_PUBLIC_KEY" || sysVarId == "ALIPAY_KEY")
+                    {
+                        sysVarValue = sqlDataReader["vch_file"].ToString().Trim();
+                    }
 
                     sysParameters.Add(sysVarId, sysVarValue);
                 }

@@ -9,7 +9,7 @@ namespace POSTransfer.MODEL
         public short dev_std { get; set; }
         public string port_type { get; set; }
         public int? baudrate { get; set; }
-        public char parity { get; set; }
+        public char? parity { get; set; }
         public short? databit { get; set; }
         public short? stopbit { get; set; }
         public short? flag_dtr { get; set; }

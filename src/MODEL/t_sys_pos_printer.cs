@@ -9,12 +9,12 @@ namespace POSTransfer.MODEL
         public short dev_std { get; set; }
         public string port_type { get; set; }
         public int baudrate { get; set; }
-        public char parity { get; set; }
+        public char? parity { get; set; }
         public short databit { get; set; }
         public short stopbit { get; set; }
         public short flag_dtr { get; set; }
         public short flag_rts { get; set; }
-        public char printer_hz { get; set; }
+        public char? printer_hz { get; set; }
         public int? printer_type { get; set; }
         public int? printer_delay { get; set; }
         public string printer_init { get; set; }
