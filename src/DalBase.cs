@@ -732,8 +732,7 @@ namespace POSTransfer.DAL
             }
             catch (Exception)
             {
-                bool f = false;
-                return f;
+                return false;
             }
 
             return true;

@@ -777,8 +777,7 @@ namespace POSTransfer.DAL
                     // The @branch_no parameter is attached, but no query text refers to it, so
                     // promotions for every branch are downloaded. strBranchNo has no effect on the
                     // result.
-                    SqlParameter prarm = new SqlParameter("@branch_no", strBranchNo);
-                    SqlCmd.Parameters.Add(prarm);
+                    SqlCmd.Parameters.Add(new SqlParameter("@branch_no", strBranchNo));
                     // This uses a live reader, unlike the item download. The connection is busy
                     // until rd.Close runs. If the loop throws, the reader is not closed here.
                     SqlDataReader rd = SqlCmd.ExecuteReader();
